@@ -38,7 +38,7 @@ internal class PrimaryTemperatureProtectionLayer : TemperatureProtectionScript
 );
     }
 
-    protected override void SetEnabled(bool enabled, NetworkNode node)
+    protected override void WriteEnabled(bool enabled, NetworkNode node)
     {
 
         // Written as a single byte at offset cm(7), which ReadEnabled reads back.
@@ -132,7 +132,7 @@ internal class SecondaryTemperatureProtectionLayer : PrimaryTemperatureProtectio
             this.FeatureData[Utility.FeatureSet.DriverTemperatureProtection.Enabled].Rows.Add(row);
         }, node);
     }
-    protected override void SetEnabled(bool enabled, NetworkNode node)
+    protected override void WriteEnabled(bool enabled, NetworkNode node)
     {
         byte e = (byte) (enabled ? ConfigurationConstants.cm(1) : ConfigurationConstants.cm(0));
         UnlockMemoryBank((UInt16)ConfigurationConstants.cm(10), node);
