@@ -83,16 +83,10 @@ namespace CommLayerInterface
 namespace NetworkLayout
 {
     /// <summary>
-    /// A driver on the network, by its address.
+    /// A driver on the network; the plug-in only hands it on to the communication manager.
     /// </summary>
     public class NetworkNode
     {
-        public NetworkNode(int address)
-        {
-            Address = address;
-        }
-
-        public int Address { get; }
     }
 }
 

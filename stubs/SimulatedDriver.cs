@@ -11,13 +11,13 @@ namespace DriverSimulation
 {
     public class SimulatedDriver : ICommunicationManager, IPropertiesDriverTemperatureProtection
     {
-        public const int BankSize = 16;
+        private const int BankSize = 16;
 
         private readonly Dictionary<UInt16, byte[]> _banks = new Dictionary<UInt16, byte[]>();
         private readonly HashSet<UInt16> _unlockedBanks = new HashSet<UInt16>();
 
         /// <summary>
-        /// A driver with the given memory banks, each of BankSize bytes set to zero.
+        /// A driver with the given memory banks, each of 16 bytes set to zero.
         /// </summary>
         public SimulatedDriver(params UInt16[] banks)
         {
