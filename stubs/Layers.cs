@@ -12,8 +12,6 @@ namespace Utility
     public interface IFeatures
     {
         string FeatureId { get; }
-
-        string ShortName { get; }
     }
 
     public static class FeatureSet
