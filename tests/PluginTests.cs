@@ -76,6 +76,7 @@ public class PluginTests
     [InlineData(70, 109, 110, "StopDim")]
     [InlineData(70, 90, 151, "ShutDown")]
     [InlineData(140, 255, 255, "")]
+    [InlineData(70, 255, 110, "")]
     public void Validate_AppliesDistanceMarginAndMaximaButSkipsDisabledThresholds(byte startDim, byte stopDim, byte shutDown, string invalid)
     {
         var model = Model();
@@ -101,6 +102,17 @@ public class PluginTests
         Assert.Equal(ParameterStatus.Warning, model.StartDim.Status);
         model.Validate();
         Assert.True(model.IsValid);
+    }
+
+    [Fact]
+    public void CorrectModel_LeavesSwitchedOffStopDimOff()
+    {
+        var model = Model();
+        model.StopDim.Value = 255;
+
+        model.CorrectModelDelegate(model);
+
+        Assert.Equal(255, model.StopDim.Value);
     }
 
     [Fact]

@@ -89,8 +89,8 @@ namespace FeatureDriverTemperatureProtection
             // no value is adjusted in that case.
             if (concreteViewModel.IsValid)
             {
-                // The order matters: StopDim is adjusted against ShutDown first, and StartDim is
-                // then pulled against that final StopDim.
+                // The order matters: ShutDown is clamped first, StopDim is then adjusted against it,
+                // and StartDim is pulled against that final StopDim.
                 ValidateShutDownDependencies(concreteViewModel);
                 ValidateStopDimDependencies(concreteViewModel);
                 ValidateStartDimDependencies(concreteViewModel);
@@ -133,8 +133,9 @@ namespace FeatureDriverTemperatureProtection
                     concreteViewModel.ShutDown.StatusMessage = string.Format(Strings.LocalizedText4,
                         Strings.LocalizedText6);
                 }
-                // StopDim must stay at least StopDimShutdownMinimumMargin below ShutDown.
-                if (concreteViewModel.StopDim.Value + concreteViewModel.StopDimShutdownMinimumMargin > concreteViewModel.ShutDown.Value)
+                // StopDim, when in use, must stay at least StopDimShutdownMinimumMargin below ShutDown.
+                if (concreteViewModel.HasStopDim && !concreteViewModel.StopDim.Value.Equals(concreteViewModel.StopDimDisabledValue) &&
+                    concreteViewModel.StopDim.Value + concreteViewModel.StopDimShutdownMinimumMargin > concreteViewModel.ShutDown.Value)
                 {
                     concreteViewModel.StopDim.Status = ParameterStatus.Invalid;
                     concreteViewModel.StopDim.StatusMessage = string.Format(Strings.LocalizedText3,
@@ -148,9 +149,9 @@ namespace FeatureDriverTemperatureProtection
             {
                 if (tempModel.ShutDown.Value > tempModel.ShutDownMaxValue)
                 {
-                    tempModel.StopDim.Value = tempModel.ShutDownMaxValue;
-                    tempModel.StopDim.Status = ParameterStatus.Warning;
-                    tempModel.StopDim.StatusMessage = string.Empty;
+                    tempModel.ShutDown.Value = tempModel.ShutDownMaxValue;
+                    tempModel.ShutDown.Status = ParameterStatus.Warning;
+                    tempModel.ShutDown.StatusMessage = string.Empty;
                 }
             }
         }
@@ -164,13 +165,13 @@ namespace FeatureDriverTemperatureProtection
                     byte maxShutdown = tempModel.StopDimMaxValue;
                     if (tempModel.StopDim.Value > maxShutdown)
                     {
-                        tempModel.StartDim.Value = tempModel.StopDimMaxValue;
-                        tempModel.StartDim.Status = ParameterStatus.Warning;
-                        tempModel.StartDim.StatusMessage = string.Empty;
+                        tempModel.StopDim.Value = tempModel.StopDimMaxValue;
+                        tempModel.StopDim.Status = ParameterStatus.Warning;
+                        tempModel.StopDim.StatusMessage = string.Empty;
                     }
                 }
             }
-            if (tempModel.HasStopDim)
+            if (tempModel.HasStopDim && !tempModel.StopDim.Value.Equals(tempModel.StopDimDisabledValue))
             {
                 var shutdownTemperature = tempModel.ShutDown.Value;
                 if (!shutdownTemperature.Equals(tempModel.ShutDownDisabledValue))
