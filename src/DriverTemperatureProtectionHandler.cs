@@ -147,44 +147,44 @@ class DriverTemperatureProtectionHandler : FeatureDataHandlerBase, IFileDataHand
         {
             if (this.ViewModel.HasEnabled)
             {
-                DataTable Enabled = new DataTable(FeatureSet.DriverTemperatureProtection.Enabled);
-                Enabled.Columns.Add(FeatureSet.DriverTemperatureProtection.Enabled, typeof(bool));
-                Enabled.Rows.Add(ViewModel.FeatureEnabled);
-                var Enitem = new FeatureItemData() { ItemName = FeatureSet.DriverTemperatureProtection.Enabled, FeatureData = Enabled };
-                data.ItemData.Add(Enitem.ItemName, Enitem);
+                DataTable enabledTable = new DataTable(FeatureSet.DriverTemperatureProtection.Enabled);
+                enabledTable.Columns.Add(FeatureSet.DriverTemperatureProtection.Enabled, typeof(bool));
+                enabledTable.Rows.Add(ViewModel.FeatureEnabled);
+                var enabledItem = new FeatureItemData() { ItemName = FeatureSet.DriverTemperatureProtection.Enabled, FeatureData = enabledTable };
+                data.ItemData.Add(enabledItem.ItemName, enabledItem);
             }
 
-            DataTable Start = new DataTable(FeatureSet.DriverTemperatureProtection.StartDim);
-            Start.Columns.Add(FeatureSet.DriverTemperatureProtection.StartDim, typeof(byte));
-            Start.Rows.Add(ViewModel.StartDim.Value);
-            var Stitem = new FeatureItemData() { ItemName = FeatureSet.DriverTemperatureProtection.StartDim, FeatureData = Start };
-            data.ItemData.Add(Stitem.ItemName, Stitem);
+            DataTable startDimTable = new DataTable(FeatureSet.DriverTemperatureProtection.StartDim);
+            startDimTable.Columns.Add(FeatureSet.DriverTemperatureProtection.StartDim, typeof(byte));
+            startDimTable.Rows.Add(ViewModel.StartDim.Value);
+            var startDimItem = new FeatureItemData() { ItemName = FeatureSet.DriverTemperatureProtection.StartDim, FeatureData = startDimTable };
+            data.ItemData.Add(startDimItem.ItemName, startDimItem);
 
             // Optional items are written only when the model supports them, because SetFeatureData
             // rejects data that holds an item the model lacks.
             if (ViewModel.HasStopDim)
             {
-                DataTable Stop = new DataTable(FeatureSet.DriverTemperatureProtection.StopDim);
-                Stop.Columns.Add(FeatureSet.DriverTemperatureProtection.StopDim, typeof(byte));
-                var Pitem = new FeatureItemData() { ItemName = FeatureSet.DriverTemperatureProtection.StopDim, FeatureData = Stop };
-                Stop.Rows.Add(ViewModel.StopDim.Value);
-                data.ItemData.Add(Pitem.ItemName, Pitem);
+                DataTable stopDimTable = new DataTable(FeatureSet.DriverTemperatureProtection.StopDim);
+                stopDimTable.Columns.Add(FeatureSet.DriverTemperatureProtection.StopDim, typeof(byte));
+                var stopDimItem = new FeatureItemData() { ItemName = FeatureSet.DriverTemperatureProtection.StopDim, FeatureData = stopDimTable };
+                stopDimTable.Rows.Add(ViewModel.StopDim.Value);
+                data.ItemData.Add(stopDimItem.ItemName, stopDimItem);
             }
 
             if (ViewModel.HasShutdown)
             {
-                DataTable Shut = new DataTable(FeatureSet.DriverTemperatureProtection.ShutDown);
-                Shut.Columns.Add(FeatureSet.DriverTemperatureProtection.ShutDown, typeof(byte));
-                var Shitem = new FeatureItemData() { ItemName = FeatureSet.DriverTemperatureProtection.ShutDown, FeatureData = Shut };
-                Shut.Rows.Add(ViewModel.ShutDown.Value);
-                data.ItemData.Add(Shitem.ItemName, Shitem);
+                DataTable shutDownTable = new DataTable(FeatureSet.DriverTemperatureProtection.ShutDown);
+                shutDownTable.Columns.Add(FeatureSet.DriverTemperatureProtection.ShutDown, typeof(byte));
+                var shutDownItem = new FeatureItemData() { ItemName = FeatureSet.DriverTemperatureProtection.ShutDown, FeatureData = shutDownTable };
+                shutDownTable.Rows.Add(ViewModel.ShutDown.Value);
+                data.ItemData.Add(shutDownItem.ItemName, shutDownItem);
             }
 
-            DataTable Dim = new DataTable(FeatureSet.DriverTemperatureProtection.DimLevel);
-            Dim.Columns.Add(FeatureSet.DriverTemperatureProtection.DimLevel, typeof(byte));
-            Dim.Rows.Add(ViewModel.DimLevel.Value);
-            var Dimitem = new FeatureItemData() { ItemName = FeatureSet.DriverTemperatureProtection.DimLevel, FeatureData = Dim };
-            data.ItemData.Add(Dimitem.ItemName, Dimitem);
+            DataTable dimLevelTable = new DataTable(FeatureSet.DriverTemperatureProtection.DimLevel);
+            dimLevelTable.Columns.Add(FeatureSet.DriverTemperatureProtection.DimLevel, typeof(byte));
+            dimLevelTable.Rows.Add(ViewModel.DimLevel.Value);
+            var dimLevelItem = new FeatureItemData() { ItemName = FeatureSet.DriverTemperatureProtection.DimLevel, FeatureData = dimLevelTable };
+            data.ItemData.Add(dimLevelItem.ItemName, dimLevelItem);
         }
         return data;
     }
