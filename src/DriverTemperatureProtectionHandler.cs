@@ -59,7 +59,7 @@ class DriverTemperatureProtectionHandler : FeatureDataHandlerBase, IFileDataHand
         // Each presence check runs in both directions: an item the model supports must be in the
         // data, and an item the model does not support must be absent, so data for a different
         // device variant is rejected instead of being partly applied.
-        if (!IsDataComplete(data, tempModel))
+        if (!EnabledItemMatchesModel(data, tempModel))
         {
             InvokeErrorMessage(string.Format(FeatureGenericStrings.DataHandler_Error_WhileLoadingFeatureValues, FeatureId), null);
             return null;
@@ -67,20 +67,20 @@ class DriverTemperatureProtectionHandler : FeatureDataHandlerBase, IFileDataHand
 
         // When a check fails, the error message is raised twice: once inside the check and once
         // again here.
-        if (!HasValidValues(data, tempModel))
+        if (!ShutDownItemMatchesModel(data, tempModel))
         {
             InvokeErrorMessage(string.Format(FeatureGenericStrings.DataHandler_Error_WhileLoadingFeatureValues, FeatureId), null);
             return null;
         }
 
-        if (!ValidateIfStopDimDataExists(data, tempModel))
+        if (!StopDimItemMatchesModel(data, tempModel))
         {
             InvokeErrorMessage(string.Format(FeatureGenericStrings.DataHandler_Error_WhileLoadingFeatureValues, FeatureId), null);
             return null;
         }
 
-        // Enabled is only read when the model has it; IsDataComplete has already made sure the
-        // item exists in that case, so the index into ItemData cannot miss.
+        // Enabled is only read when the model has it; EnabledItemMatchesModel has already made
+        // sure the item exists in that case, so the index into ItemData cannot miss.
         if (allowLoadingEnabled && tempModel.HasEnabled)
         {
             // The cell is unboxed straight to bool, so the table column must hold bool values; a
@@ -286,7 +286,7 @@ class DriverTemperatureProtectionHandler : FeatureDataHandlerBase, IFileDataHand
     /// This checks that the Enabled item matches the model in both directions: it must be present
     /// when HasEnabled is true and absent when it is false.
     /// </summary>
-    private bool IsDataComplete(FeatureData data, DriverTemperatureProtectionViewModelData tempModel)
+    private bool EnabledItemMatchesModel(FeatureData data, DriverTemperatureProtectionViewModelData tempModel)
     {
         if (tempModel.HasEnabled)
         {
@@ -307,7 +307,7 @@ class DriverTemperatureProtectionHandler : FeatureDataHandlerBase, IFileDataHand
     /// <summary>
     /// This applies the same two-way presence rule to ShutDown, using HasShutdown.
     /// </summary>
-    private bool HasValidValues(FeatureData data, DriverTemperatureProtectionViewModelData tempModel)
+    private bool ShutDownItemMatchesModel(FeatureData data, DriverTemperatureProtectionViewModelData tempModel)
     {
         if (tempModel.HasShutdown)
         {
@@ -328,7 +328,7 @@ class DriverTemperatureProtectionHandler : FeatureDataHandlerBase, IFileDataHand
     /// <summary>
     /// This applies the same two-way presence rule to StopDim, using HasStopDim.
     /// </summary>
-    private bool ValidateIfStopDimDataExists(FeatureData data, DriverTemperatureProtectionViewModelData tempModel)
+    private bool StopDimItemMatchesModel(FeatureData data, DriverTemperatureProtectionViewModelData tempModel)
     {
         if (tempModel.HasStopDim)
         {
