@@ -162,8 +162,7 @@ namespace FeatureDriverTemperatureProtection
             {
                 if (!tempModel.StopDim.Value.Equals(tempModel.StopDimDisabledValue))
                 {
-                    byte maxShutdown = tempModel.StopDimMaxValue;
-                    if (tempModel.StopDim.Value > maxShutdown)
+                    if (tempModel.StopDim.Value > tempModel.StopDimMaxValue)
                     {
                         tempModel.StopDim.Value = tempModel.StopDimMaxValue;
                         tempModel.StopDim.Status = ParameterStatus.Warning;
@@ -173,8 +172,7 @@ namespace FeatureDriverTemperatureProtection
             }
             if (tempModel.HasStopDim && !tempModel.StopDim.Value.Equals(tempModel.StopDimDisabledValue))
             {
-                var shutdownTemperature = tempModel.ShutDown.Value;
-                if (!shutdownTemperature.Equals(tempModel.ShutDownDisabledValue))
+                if (!tempModel.ShutDown.Value.Equals(tempModel.ShutDownDisabledValue))
                 {
                     // Example: ShutDown 90, margin 10, StopDim 85 gives 95 > 90, so StopDim
                     // becomes 80.
@@ -197,12 +195,9 @@ namespace FeatureDriverTemperatureProtection
         {
             if (tempModel.HasStopDim)
             {
-                var startDimWithDistance = tempModel.StartDim.Value + tempModel.DimDistance;
-                var stopDim = tempModel.StopDim.Value;
-
                 // Example: StartDim 70, DimDistance 10, StopDim 75 gives diff 5, so StartDim
                 // becomes 65, exactly DimDistance below StopDim.
-                if (startDimWithDistance > stopDim)
+                if (tempModel.StartDim.Value + tempModel.DimDistance > tempModel.StopDim.Value)
                 {
                     var diff = tempModel.StartDim.Value + tempModel.DimDistance - tempModel.StopDim.Value;
                     // When StartDim is smaller than diff, the result would be negative and
