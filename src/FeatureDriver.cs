@@ -40,14 +40,11 @@ internal class PrimaryTemperatureProtectionLayer : TemperatureProtectionScript
 
     protected override void WriteEnabled(bool enabled, NetworkNode node)
     {
-
-        // Written as a single byte at offset cm(7), which ReadEnabled reads back.
-        byte e = (byte) (enabled ? ConfigurationConstants.cm(1) : ConfigurationConstants.cm(0));
-   
         UnlockMemoryBank((UInt16)ConfigurationConstants.cm(6), node);
 
+        // Written as a single byte at offset cm(7), which ReadEnabled reads back.
         byte[] data = new byte[ConfigurationConstants.cm(1)];
-        data[ConfigurationConstants.cm(0)] = e;
+        data[ConfigurationConstants.cm(0)] = (byte)(enabled ? ConfigurationConstants.cm(1) : ConfigurationConstants.cm(0));
         this.WriteMemoryBank((UInt16)ConfigurationConstants.cm(6), (byte)ConfigurationConstants.cm(7), data, node);
         LockMemoryBank((UInt16)ConfigurationConstants.cm(6), node);
     }
@@ -134,10 +131,9 @@ internal class SecondaryTemperatureProtectionLayer : PrimaryTemperatureProtectio
     }
     protected override void WriteEnabled(bool enabled, NetworkNode node)
     {
-        byte e = (byte) (enabled ? ConfigurationConstants.cm(1) : ConfigurationConstants.cm(0));
         UnlockMemoryBank((UInt16)ConfigurationConstants.cm(10), node);
         byte[] data = new byte[ConfigurationConstants.cm(1)];
-        data[ConfigurationConstants.cm(0)] = e;
+        data[ConfigurationConstants.cm(0)] = (byte)(enabled ? ConfigurationConstants.cm(1) : ConfigurationConstants.cm(0));
         this.WriteMemoryBank((UInt16)ConfigurationConstants.cm(10), (byte)ConfigurationConstants.cm(11), data, node); 
         LockMemoryBank((UInt16)ConfigurationConstants.cm(10), node);
     }
