@@ -199,21 +199,21 @@ namespace FeatureDriverTemperatureProtection
             ShutDownMaxValue = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionStartDimParameterRangesMaximumValue;
             StopDimMaxValue = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionStartDimParameterRangesMaximumValue;
 
-            ((Parameter<byte>)Parameters[FeatureSet.DriverTemperatureProtection.StartDim]).Min = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionParameterRangesMinimumValue;
-            ((Parameter<byte>)Parameters[FeatureSet.DriverTemperatureProtection.StartDim]).Max = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionStartDimParameterRangesMaximumValue;
-            ((Parameter<byte>)Parameters[FeatureSet.DriverTemperatureProtection.StartDim]).Value = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionStartDimParameterDefaultValue;
+            StartDim.Min = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionParameterRangesMinimumValue;
+            StartDim.Max = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionStartDimParameterRangesMaximumValue;
+            StartDim.Value = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionStartDimParameterDefaultValue;
 
-            ((DynamicVisibilityParameter<byte>)Parameters[FeatureSet.DriverTemperatureProtection.StopDim]).Min = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionParameterRangesMinimumValue;
-            ((DynamicVisibilityParameter<byte>)Parameters[FeatureSet.DriverTemperatureProtection.StopDim]).Max = STOP_DIM_DISABLED_VALUE;
-            ((DynamicVisibilityParameter<byte>)Parameters[FeatureSet.DriverTemperatureProtection.StopDim]).Value = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionStopDimParameterDefaultValue;
+            StopDim.Min = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionParameterRangesMinimumValue;
+            StopDim.Max = STOP_DIM_DISABLED_VALUE;
+            StopDim.Value = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionStopDimParameterDefaultValue;
 
-            ((DynamicVisibilityParameter<byte>)Parameters[FeatureSet.DriverTemperatureProtection.ShutDown]).Min = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionParameterRangesMinimumValue;
-            ((DynamicVisibilityParameter<byte>)Parameters[FeatureSet.DriverTemperatureProtection.ShutDown]).Max = SHUTDOWN_DISABLED_VALUE;
-            ((DynamicVisibilityParameter<byte>)Parameters[FeatureSet.DriverTemperatureProtection.ShutDown]).Value = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionShutDownParameterDefaultValue;
+            ShutDown.Min = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionParameterRangesMinimumValue;
+            ShutDown.Max = SHUTDOWN_DISABLED_VALUE;
+            ShutDown.Value = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionShutDownParameterDefaultValue;
 
-            ((Parameter<byte>)Parameters[FeatureSet.DriverTemperatureProtection.DimLevel]).Min = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionDimLevelParameterRangesMinimumValue;
-            ((Parameter<byte>)Parameters[FeatureSet.DriverTemperatureProtection.DimLevel]).Max = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionDimLevelParameterRangesMaximumValue;
-            ((Parameter<byte>)Parameters[FeatureSet.DriverTemperatureProtection.DimLevel]).Value = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionDimLevelParameterDefaultValue;
+            DimLevel.Min = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionDimLevelParameterRangesMinimumValue;
+            DimLevel.Max = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionDimLevelParameterRangesMaximumValue;
+            DimLevel.Value = (byte)Strings.DriverTemperatureProtection.DriverTemperatureProtectionDimLevelParameterDefaultValue;
         }
     }
 }
