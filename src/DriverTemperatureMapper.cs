@@ -6,7 +6,7 @@ using FeatureGenerics.ViewModel;
 using FeatureDriverTemperatureProtection;
 
 /// <summary>
-/// Validator for the Driver Temperature Protection Feature
+/// Mapper of the device's properties onto the Driver Temperature Protection Feature's view model
 /// </summary>
 internal static class DriverTemperatureMapper
 {
@@ -21,7 +21,7 @@ internal static class DriverTemperatureMapper
         {
             // A null model is rejected before the cast so the caller gets a clear message instead
             // of a null reference later.
-            throw new ArgumentException(FeatureGenerics.FeatureGenericStrings.Validator_ViewModelIsNull);
+            throw new ArgumentException(FeatureGenericStrings.Validator_ViewModelIsNull);
         }
 
         // The model must be the feature's own data type; any other FeatureViewModel raises
@@ -29,7 +29,7 @@ internal static class DriverTemperatureMapper
         var featureModel = model as DriverTemperatureProtectionViewModelData;
         if (featureModel == null)
         {
-            throw new InvalidCastException(string.Format(FeatureGenerics.FeatureGenericStrings.Validator_ViewModelTypeIncorrect, model.FeatureId));
+            throw new InvalidCastException(string.Format(FeatureGenericStrings.Validator_ViewModelTypeIncorrect, model.FeatureId));
         }
 
         // Properties of another type become null here, which skips the copy but still applies the
@@ -69,7 +69,7 @@ internal static class DriverTemperatureMapper
         {
             // When the shutdown maximum equals the disabled value, it is replaced by 57 so the two
             // never coincide.
-            model.ShutDownMaxValue = ((byte)57);
+            model.ShutDownMaxValue = 57;
         }
 
         model.StopDim.SetHasParameter(model.HasStopDim);
