@@ -1,5 +1,3 @@
-using Utility;
-
 namespace FeatureDriverTemperatureProtection
 {
     public sealed class DriverTemperatureProtectionViewModel : DriverTemperatureProtectionViewModelData

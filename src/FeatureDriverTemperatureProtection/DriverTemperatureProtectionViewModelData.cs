@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Utility;
-using FeatureGenerics.Validator;
 using FeatureGenerics.ViewModel;
 
 namespace FeatureDriverTemperatureProtection

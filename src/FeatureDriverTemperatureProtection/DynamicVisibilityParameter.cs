@@ -1,6 +1,5 @@
 using System;
 using FeatureGenerics.ViewModel;
-using Utility;
 
 namespace FeatureDriverTemperatureProtection
 {

@@ -2,12 +2,10 @@ using CommLayer;
 using FeatureGenerics.Interfaces;
 using FeatureGenerics;
 using FeatureGenerics.DataHandler;
-using FeatureGenerics.Validator;
 using Utility;
 using FeatureGenerics.ViewModel;
 using NetworkLayout;
 using DeviceLayerInterface;
-using DeviceLayerInterface.FeatureProperties;
 
 namespace FeatureDriverTemperatureProtection
 {
